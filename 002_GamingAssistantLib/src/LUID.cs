@@ -1,0 +1,11 @@
+namespace GamingAssistantLib
+{
+    /// <summary>
+    /// Native locally unique identifier of a display adapter: a low and a high half.
+    /// </summary>
+    public struct LUID
+    {
+        private uint LowPart;
+        private int HighPart;
+    }
+}
