@@ -1,4 +1,4 @@
-# Builds both parts into install/ and runs the tests: make test
+# Builds both parts into install/ and runs the tests, with the stand-ins in stubs/: make test
 
 test:
-	dotnet test GamingAssistant.slnx
+	PATH="$(CURDIR)/stubs:$$PATH" dotnet test GamingAssistant.slnx

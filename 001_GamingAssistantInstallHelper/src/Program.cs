@@ -102,22 +102,23 @@ namespace GamingAssistantInstallHelper
             if (versions.Length == 3)
             {
                 int v1, v2, v3;
-                v1 = -1;
-                v2 = -1;
-                v3 = -1;
+                v1 = int.Parse(versions[0]);
+                v2 = int.Parse(versions[1]);
+                v3 = int.Parse(versions[2]);
 
+                // Each part is weighted by a power of 16, so 1.0.3 gives 0x01000003.
                 long v1est = (long)Math.Pow(16, 6);
                 long v2est = (long)Math.Pow(16, 4);
-                rk.SetValue("Version", 0, RegistryValueKind.DWord);
+                rk.SetValue("Version", (int)(v1 * v1est + v2 * v2est + v3), RegistryValueKind.DWord);
             }
 
             
             rk.SetValue("CaptionName", productName);
             rk.SetValue("ReleaseTime", "HH:MM:SS MM/DD/YYYY");
 
-            // The time uses the 24-hour clock with the month before the day, in the current
-            // culture's date separator.
-            string iinstall_time = DateTime.Now.ToString("HH:mm:ss MM/dd/yyyy");
+            // The time uses the 24-hour clock with the month before the day, in the invariant
+            // culture's separators whatever the current culture is.
+            string iinstall_time = DateTime.Now.ToString("HH:mm:ss MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             rk.SetValue("InstalledTime", iinstall_time);
 
             rk.SetValue("Path", string.Empty);
@@ -287,11 +288,10 @@ namespace GamingAssistantInstallHelper
 
             try
             {
-                // DeleteSubKey throws if the key is missing or has subkeys. An exception from the
-                // HKLM delete skips the HKCU delete and the Close calls, and the empty catch hides
-                // it.
-                reg.DeleteSubKey(registry_path);
-                reg_current_user.DeleteSubKey(registry_path);
+                // DeleteSubKeyTree removes each key with its subkeys and ignores a missing key, so
+                // the HKCU key goes whether or not the HKLM key exists.
+                reg.DeleteSubKeyTree(registry_path, false);
+                reg_current_user.DeleteSubKeyTree(registry_path, false);
 
                 reg.Close();
                 reg_current_user.Close();
