@@ -60,8 +60,8 @@ namespace GamingAssistantLib
         private uint dispHeight;
         private uint refreshRate;
         /// <summary>
-        /// Minimum supported resolution, 3840x2160. A machine is rejected only if both its width
-        /// and height fall below these values.
+        /// Minimum supported resolution, 3840x2160. A machine is rejected if its width or its
+        /// height falls below these values.
         /// </summary>
         private uint dispWidthDef=3840;
 
@@ -212,7 +212,7 @@ namespace GamingAssistantLib
                         throw;
                     }
                 }
-                else if(dispWidth < dispWidthDef && dispHeight < dispHeightDef)
+                else if(dispWidth < dispWidthDef || dispHeight < dispHeightDef)
                 {
                    
                     try
