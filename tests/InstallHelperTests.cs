@@ -60,13 +60,13 @@ namespace GamingAssistant.Tests
         }
 
         [Fact]
-        public void InstallWithoutTheLibraryStillWritesTheValues()
+        public void InstallWithoutTheLibraryWritesNoValues()
         {
             string output = RunHelper("-Install");
 
             Assert.DoesNotContain("Types registered successfully", output);
             Assert.Contains("Unable to locate input assembly 'GamingAssistant.dll'", output);
-            Assert.Equal("1.0.3", MachineValue("DisplayVersion"));
+            Assert.False(Directory.Exists(MachineKey));
         }
 
         [Theory]

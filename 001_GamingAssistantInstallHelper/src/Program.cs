@@ -38,13 +38,15 @@ namespace GamingAssistantInstallHelper
             if (install_flag)
             {
                 Console.WriteLine("Begin Install with version : {0} and CameraSetting :{1}", version, iCamSetting);
-                do_typeLib_install();
-
-                // An empty version falls back to the built-in productVersion, "1.0.3".
-                if (string.IsNullOrEmpty(version))
-                    write_installer_registry(productVersion, iCamSetting);
-                else
-                    write_installer_registry(version, iCamSetting);
+                // The product's values are written only once the type library is registered.
+                if (do_typeLib_install())
+                {
+                    // An empty version falls back to the built-in productVersion, "1.0.3".
+                    if (string.IsNullOrEmpty(version))
+                        write_installer_registry(productVersion, iCamSetting);
+                    else
+                        write_installer_registry(version, iCamSetting);
+                }
             }
             else if (uninstall_flag)
             {
@@ -204,7 +206,7 @@ namespace GamingAssistantInstallHelper
 
 
             // ############################
-            string exec_param = string.Format(@"C:\Windows\Microsoft.NET\Framework\v4.0.30319\RegAsm.exe {0}.dll /nologo /codebase /tlb: {0}.tlb", targetTypeLibName);
+            string exec_param = string.Format(@"C:\Windows\Microsoft.NET\Framework\v4.0.30319\RegAsm.exe {0}.dll /nologo /codebase /tlb:{0}.tlb", targetTypeLibName);
 
             try
             {
@@ -218,9 +220,10 @@ namespace GamingAssistantInstallHelper
                 process.StandardInput.WriteLine(exec_param);
 
                 // The wait gives RegAsm time to run. Output produced meanwhile stays buffered in
-                // the pipe and is still read once BeginOutputReadLine starts.
+                // the pipes and is still read once BeginOutputReadLine and BeginErrorReadLine start.
                 Thread.Sleep(3000);
                 process.BeginOutputReadLine();
+                process.BeginErrorReadLine();
 
                 // The "exit" command ends cmd, which lets WaitForExit return. Without it the call
                 // would block forever. The "quit" line is passed to cmd as an ordinary command.

@@ -41,7 +41,10 @@ namespace GamingAssistantLib
                         info+=data.Value;
                     }
                 }
+                mo.Dispose();
             }
+            moc.Dispose();
+            mc.Dispose();
             moc=null;
             mc=null;
             return info;

@@ -353,8 +353,8 @@ namespace GamingAssistantLib
         #region
 
         /// <summary>
-        /// Runs the helper with "-Uninstall" before removing the settings folder, the log folder
-        /// and the desktop shortcut. Running instances are then stopped by process name.
+        /// Runs the helper with "-Uninstall", then stops running instances by process name before
+        /// removing the settings folder, the log folder and the desktop shortcut.
         /// </summary>
         protected override void OnBeforeUninstall(IDictionary savedState)
         {
@@ -418,19 +418,21 @@ namespace GamingAssistantLib
             try
             {
 
-                DeletDir(installSettingDir);
-                DeletDir(appPath);
-                appDelShortcut(appName);
                 // GetProcessesByName takes a name without the ".exe" extension, so "Gaming
-                // Assistant" matches "Gaming Assistant.exe".
+                // Assistant" matches "Gaming Assistant.exe". Running instances are stopped first,
+                // so that they no longer hold files in the folders deleted below.
                 Process[] ps=Process.GetProcessesByName(appName);
                 if(ps.Length>0)
                 {
                     foreach(Process p in ps)
                     {
                         p.Kill();
+                        p.WaitForExit();
                     }
                 }
+                DeletDir(installSettingDir);
+                DeletDir(appPath);
+                appDelShortcut(appName);
                 
 
             }
@@ -515,8 +517,12 @@ namespace GamingAssistantLib
             try
             {
                 string errorMessage=null;
-                SetAutoRun(installRootPath+@"\Gaming Assistant.exe",@"GamingAssistantXML.xml","GamingAssistantPath",
-                    appName,ref errorMessage);
+                if(!SetAutoRun(installRootPath+@"\Gaming Assistant.exe",@"GamingAssistantXML.xml","GamingAssistantPath",
+                    appName,ref errorMessage))
+                {
+                    isError=true;
+                    str+=errorMessage;
+                }
             }
             catch(Exception ex)
             {
@@ -554,6 +560,7 @@ namespace GamingAssistantLib
                 {
                     StreamReader ObjReader=new StreamReader(installRootPath+@"\"+taskXMLPath);
                     string xmlString=ObjReader.ReadToEnd();
+                    ObjReader.Close();
 
                     //replace gamingassistant path
                     xmlString=xmlString.Replace(keyStr,filePath);

@@ -217,11 +217,11 @@ namespace GamingAssistantLib
             private static DISPLAYCONFIG_PATH_INFO displayConfig_PATH_INFO;
             private static DISPLAYCONFIG_MODE_INFO displayConfig_MODE_INFO;
 
-            [DllImport("user32.dll", EntryPoint="ChangeDisplaySettings")]
+            [DllImport("user32.dll", EntryPoint="ChangeDisplaySettings", CharSet=CharSet.Auto)]
             public static extern int ChangeDisplaySettings(ref DEVMODE devMode,
                 int flags);
 
-            [DllImport("user32.dll", EntryPoint="ChangeDisplaySettingsEx")]
+            [DllImport("user32.dll", EntryPoint="ChangeDisplaySettingsEx", CharSet=CharSet.Auto)]
             public static extern int ChangeDisplaySettingsEx(
                 string                  lpszDeviceName,
                 [In] ref DEVMODE    lpDevMode,
@@ -229,11 +229,11 @@ namespace GamingAssistantLib
                 int                 dwFlags,
                 IntPtr                  lParam);
 
-            [DllImport("user32.dll", EntryPoint="EnumDisplayDevices")]
+            [DllImport("user32.dll", EntryPoint="EnumDisplayDevices", CharSet=CharSet.Auto)]
             public static extern bool EnumDisplayDevices(string lpDevice,
                 int iDevNum, ref DISPLAY_DEVICE lpDisplayDevice, int dwFlags);
 
-            [DllImport("user32.dll", EntryPoint="EnumDisplaySettings")]
+            [DllImport("user32.dll", EntryPoint="EnumDisplaySettings", CharSet=CharSet.Auto)]
             public static extern int EnumDisplaySettings(string deviceName,
                 int modeNum, ref DEVMODE devMode);
 
