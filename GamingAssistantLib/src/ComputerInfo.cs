@@ -59,10 +59,8 @@ namespace GamingAssistantLib
         public void GetMaxResolutionWithRefreshRate(string deviceName,out uint dispWidth,out uint dispHeight,
                             out uint refreshRate)
         {
-            int i=0;
-            uint r=(uint)i;
-            refreshRate=(uint)i;
-            dispWidth=dispHeight=r;
+            refreshRate=0;
+            dispWidth=dispHeight=0;
             WinApi.DEVMODE dispCfg=new WinApi.DEVMODE();
             for(int modeNum=0;WinApi.User_32.EnumDisplaySettings(deviceName,modeNum,ref dispCfg)!=0;
                 modeNum++)

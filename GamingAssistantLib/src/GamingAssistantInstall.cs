@@ -9,7 +9,6 @@ using System.IO;
 using System.Reflection;
 using System.Security.Principal;
 using System.Threading;
-using GamingAssistantLib;
 using Microsoft.Win32.TaskScheduler;
 
 #endregion
@@ -109,7 +108,7 @@ namespace GamingAssistantLib
             {
                 write_file(silentInstallLog,uiLevel.ToString());
 
-                if(uiLevel <=(int)3)
+                if(uiLevel <=3)
                 {
                     isSilentInstall=true;
                     if(IsAdmin())

@@ -310,7 +310,7 @@ namespace GamingAssistantLib
                 // Buffer bytes are count times the managed element size, for example 4 paths × 72
                 // bytes = 288 bytes. This only works if the managed structs match the native
                 // layout.
-                IntPtr pathArray=Marshal.AllocHGlobal((int)((num)*incremental));
+                IntPtr pathArray=Marshal.AllocHGlobal((int)(num*incremental));
                 IntPtr modeArray=Marshal.AllocHGlobal((int)(num2*num4));
 
                 int CurrentTopologyId=0;
@@ -337,13 +337,13 @@ namespace GamingAssistantLib
 
                 // Only the four known topologies are copied into id; any other value keeps the
                 // failure value.
-                switch((DISPLAYCONFIG_TOPOLOGY_ID)((uint)CurrentTopologyId))
+                switch((DISPLAYCONFIG_TOPOLOGY_ID)CurrentTopologyId)
                 {
                     case DISPLAYCONFIG_TOPOLOGY_ID.DISPLAYCONFIG_TOPOLOGY_INTERNAL:
                     case DISPLAYCONFIG_TOPOLOGY_ID.DISPLAYCONFIG_TOPOLOGY_CLONE:
                     case DISPLAYCONFIG_TOPOLOGY_ID.DISPLAYCONFIG_TOPOLOGY_EXTEND:
                     case DISPLAYCONFIG_TOPOLOGY_ID.DISPLAYCONFIG_TOPOLOGY_EXTERNAL:
-                        id=(DISPLAYCONFIG_TOPOLOGY_ID)(uint)CurrentTopologyId;
+                        id=(DISPLAYCONFIG_TOPOLOGY_ID)CurrentTopologyId;
                         break;
                 }
 
@@ -394,12 +394,9 @@ namespace GamingAssistantLib
             {
                 bool flag=fnNTrigSensorRotationInit();
 
-                int num=0;
-
                 try
                 {
-                    num=fnNTrigSensorGetOrientation();
-                    nTrigRotate=((NTrigDriverOrientation)num);
+                    nTrigRotate=(NTrigDriverOrientation)fnNTrigSensorGetOrientation();
                 }
                 catch(Exception ex)
                 {
