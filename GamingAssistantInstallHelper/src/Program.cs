@@ -120,8 +120,8 @@ namespace GamingAssistantInstallHelper
 
             // The time uses the 24-hour clock with the month before the day, in the invariant
             // culture's separators whatever the current culture is.
-            string iinstall_time = DateTime.Now.ToString("HH:mm:ss MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
-            rk.SetValue("InstalledTime", iinstall_time);
+            string install_time = DateTime.Now.ToString("HH:mm:ss MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+            rk.SetValue("InstalledTime", install_time);
 
             rk.SetValue("Path", string.Empty);
             rk.SetValue("Description", productName);

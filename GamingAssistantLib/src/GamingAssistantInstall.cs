@@ -429,8 +429,8 @@ namespace GamingAssistantLib
                         p.WaitForExit();
                     }
                 }
-                DeletDir(installSettingDir);
-                DeletDir(appPath);
+                DeleteDir(installSettingDir);
+                DeleteDir(appPath);
                 appDelShortcut(appName);
                 
 
@@ -466,7 +466,7 @@ namespace GamingAssistantLib
             return windowsPrincipal.IsInRole(WindowsBuiltInRole.Administrator);
         }
 
-        private static void DeletDir(string path)
+        private static void DeleteDir(string path)
         {
             if(Directory.Exists(path))
             {

@@ -288,8 +288,8 @@ namespace GamingAssistantLib
             public static DISPLAYCONFIG_TOPOLOGY_ID Get_Display_State()
             {
                 DISPLAYCONFIG_TOPOLOGY_ID id=DISPLAYCONFIG_TOPOLOGY_ID.DISPLAYCONFIG_TOPOLOGY_FORCE_UINT32;
-                uint num=0;
-                uint num2=0;
+                uint numPathArrayElements=0;
+                uint numModeArrayElements=0;
                 int result=-1;
                 const uint QDC_ALL_PATHS=0x00000001;
                 const uint QDC_DATABASE_CURRENT=0x00000004;
@@ -297,21 +297,21 @@ namespace GamingAssistantLib
                 // Step one of a two-call pattern: ask for the element counts needed to size the
                 // path and mode buffers.
                 result=WinApi.User_32.GetDisplayConfigBufferSizes(QDC_ALL_PATHS,
-                                                                             out num,
-                                                                             out num2);
+                                                                             out numPathArrayElements,
+                                                                             out numModeArrayElements);
 
                 if(result!=0)
                 {
                     return id;
                 }
 
-                uint incremental=(uint)Marshal.SizeOf(displayConfig_PATH_INFO);
-                uint num4=(uint)Marshal.SizeOf(displayConfig_MODE_INFO);
+                uint pathInfoSize=(uint)Marshal.SizeOf(displayConfig_PATH_INFO);
+                uint modeInfoSize=(uint)Marshal.SizeOf(displayConfig_MODE_INFO);
                 // Buffer bytes are count times the managed element size, for example 4 paths × 72
                 // bytes = 288 bytes. This only works if the managed structs match the native
                 // layout.
-                IntPtr pathArray=Marshal.AllocHGlobal((int)(num*incremental));
-                IntPtr modeArray=Marshal.AllocHGlobal((int)(num2*num4));
+                IntPtr pathArray=Marshal.AllocHGlobal((int)(numPathArrayElements*pathInfoSize));
+                IntPtr modeArray=Marshal.AllocHGlobal((int)(numModeArrayElements*modeInfoSize));
 
                 int CurrentTopologyId=0;
 
@@ -319,9 +319,9 @@ namespace GamingAssistantLib
                 // here. The counts are passed by ref because the call may shrink them to the
                 // number it actually filled.
                 result=WinApi.User_32.QueryDisplayConfig(QDC_DATABASE_CURRENT,
-                                                        ref num,
+                                                        ref numPathArrayElements,
                                                         pathArray,
-                                                        ref num2,
+                                                        ref numModeArrayElements,
                                                         modeArray,
                                                         ref CurrentTopologyId);
 
@@ -378,10 +378,10 @@ namespace GamingAssistantLib
             /// Calls Init, then Rotate, then Deinit, and all three always run. The result is true
             /// only if every step reports success.
             /// </summary>
-            public static bool SetRotate(NTrigDriverOrientation reotate)
+            public static bool SetRotate(NTrigDriverOrientation rotate)
             {
                 bool flag=fnNTrigSensorRotationInit();
-                flag&=fnNTrigSensorRotationRotate(reotate);
+                flag&=fnNTrigSensorRotationRotate(rotate);
                 flag&=fnNTrigSensorRotationDeinit();
                 return flag;
             }
